@@ -44,15 +44,15 @@ namespace rotateImage
 
   public rotateImageMain(string[] args)
   {
-    handlers.Add(new HandlersCLI("in", commandGetImageIN, HandlersCLI.relevant.none, "file input image to rotate",""));
-    handlers.Add(new HandlersCLI("out", commandGetImageOUT, HandlersCLI.relevant.none, "file OUTPUT image result of rotation", ""));
-    handlers.Add(new HandlersCLI("all", commandAllImagesToRotate, HandlersCLI.relevant.none, "all images from currente directory will be rotate",""));
-    handlers.Add(new HandlersCLI("a", commandGetRotateAngle, HandlersCLI.relevant.none, "angle to rotate the image(s)", "double"));
-    handlers.Add(new HandlersCLI("n", commandNumberImagensCount, HandlersCLI.relevant.none, "number of images, divide 360/n angle to rotate, and create n images",""));
-    handlers.Add(new HandlersCLI("f", commandGetFormatOutput, HandlersCLI.relevant.none, "format to output image, to all images command",""));
-    handlers.Add(new HandlersCLI("register", Utils.RegistryCLI, HandlersCLI.relevant.none, "register in OS, to call anywhere folder", ""));
-    handlers.Add(new HandlersCLI("h", HandlersCLI.commandHelp, HandlersCLI.relevant.none, "help with usage", ""));
-    handlers.Add(new HandlersCLI("saveHelp", HandlersCLI.commandSaveUsageInTextFile, HandlersCLI.relevant.none, "save in file README.txt the usage this cli", ""));
+    handlers.Add(new HandlersCLI("in", commandGetImageIN, HandlersCLI.relevant.optional, "file input image to rotate",""));
+    handlers.Add(new HandlersCLI("out", commandGetImageOUT, HandlersCLI.relevant.optional, "file OUTPUT image result of rotation", ""));
+    handlers.Add(new HandlersCLI("all", commandAllImagesToRotate, HandlersCLI.relevant.optional, "all images from currente directory will be rotate",""));
+    handlers.Add(new HandlersCLI("a", commandGetRotateAngle, HandlersCLI.relevant.optional, "angle to rotate the image(s)", "double"));
+    handlers.Add(new HandlersCLI("n", commandNumberImagensCount, HandlersCLI.relevant.optional, "number of images, divide 360/n angle to rotate, and create n images",""));
+    handlers.Add(new HandlersCLI("f", commandGetFormatOutput, HandlersCLI.relevant.optional, "format to output image, to all images command",""));
+    handlers.Add(new HandlersCLI("register", Utils.RegistryCLI, HandlersCLI.relevant.optional, "register in OS, to call anywhere folder", ""));
+    handlers.Add(new HandlersCLI("h", HandlersCLI.commandHelp, HandlersCLI.relevant.optional, "help with usage", ""));
+    handlers.Add(new HandlersCLI("saveHelp", HandlersCLI.commandSaveUsageInTextFile, HandlersCLI.relevant.optional, "save in file README.txt the usage this cli", ""));
 
     HandlersCLI.GetPropertiesOfCommands(handlers, args);
     // Processing runs only when every handler succeeded; most handlers exit the process themselves

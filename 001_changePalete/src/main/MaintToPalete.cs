@@ -27,13 +27,13 @@ namespace changePalete.main
         {
             // Each handler's callback fills one field of this instance, so all of them must run
             // before Processing reads those fields.
-            handlers.Add(new HandlersCLI("in", this.commandGetINPUTFile, HandlersCLI.relevant.RELEVANT, "input file to convert in gray scale", ""));
-            handlers.Add(new HandlersCLI("out", this.commandGetOUTPUTFile, HandlersCLI.relevant.RELEVANT, "output file, in gray scale", ""));
-            handlers.Add(new HandlersCLI("all", this.commandAllFiles, HandlersCLI.relevant.RELEVANT, "convert all images in current directory", ""));
-            handlers.Add(new HandlersCLI("b", this.commandGetBitsCorPalete, HandlersCLI.relevant.NOT_RELEVANT, "bits color of palete output, such as 16 (4 bits),256 (8 bits), 65536 (16 bits), etc...", "number integer"));
-            handlers.Add(new HandlersCLI("help", HandlersCLI.commandHelp, HandlersCLI.relevant.RELEVANT, "help how usage this cli", ""));
-            handlers.Add(new HandlersCLI("register", Utils.RegistryCLI, HandlersCLI.relevant.RELEVANT, "register this cli in OS Windows", ""));
-            handlers.Add(new HandlersCLI("saveHelp", HandlersCLI.commandSaveUsageInTextFile, HandlersCLI.relevant.RELEVANT, "save in file README.txt the usage this cli", ""));
+            handlers.Add(new HandlersCLI("in", this.commandGetINPUTFile, HandlersCLI.relevant.optional, "input file to convert in gray scale", ""));
+            handlers.Add(new HandlersCLI("out", this.commandGetOUTPUTFile, HandlersCLI.relevant.optional, "output file, in gray scale", ""));
+            handlers.Add(new HandlersCLI("all", this.commandAllFiles, HandlersCLI.relevant.optional, "convert all images in current directory", ""));
+            handlers.Add(new HandlersCLI("b", this.commandGetBitsCorPalete, HandlersCLI.relevant.obrigatory, "bits color of palete output, such as 16 (4 bits),256 (8 bits), 65536 (16 bits), etc...", "number integer"));
+            handlers.Add(new HandlersCLI("help", HandlersCLI.commandHelp, HandlersCLI.relevant.optional, "help how usage this cli", ""));
+            handlers.Add(new HandlersCLI("register", Utils.RegistryCLI, HandlersCLI.relevant.optional, "register this cli in OS Windows", ""));
+            handlers.Add(new HandlersCLI("saveHelp", HandlersCLI.commandSaveUsageInTextFile, HandlersCLI.relevant.optional, "save in file README.txt the usage this cli", ""));
 
             HandlersCLI.GetPropertiesOfCommands(handlers, args);
 

@@ -55,19 +55,19 @@ namespace convertImage.main
         {
             // Each handler writes into the fields below, so all handlers must run before
             // Processing reads those fields.
-            handlers.Add(new HandlersCLI("in", commandGetImageName, HandlersCLI.relevant.muyt, 
+            handlers.Add(new HandlersCLI("in", commandGetImageName, HandlersCLI.relevant.optional, 
                 "image input to convert", ""));
-            handlers.Add(new HandlersCLI("out", commandGetImageOut, HandlersCLI.relevant.muyt,
+            handlers.Add(new HandlersCLI("out", commandGetImageOut, HandlersCLI.relevant.optional,
                     "image output converted", ""));
-            handlers.Add(new HandlersCLI("f", commandGetFormatImageConvert, HandlersCLI.relevant.muyt,
+            handlers.Add(new HandlersCLI("f", commandGetFormatImageConvert, HandlersCLI.relevant.optional,
                     "format of the image converted", ""));
-            handlers.Add(new HandlersCLI("all", commandIsAll, HandlersCLI.relevant.muyt,
+            handlers.Add(new HandlersCLI("all", commandIsAll, HandlersCLI.relevant.optional,
                     "all images of the current directory will be converted", ""));
-            handlers.Add(new HandlersCLI("register", Utils.RegistryCLI, HandlersCLI.relevant.muyt,
+            handlers.Add(new HandlersCLI("register", Utils.RegistryCLI, HandlersCLI.relevant.optional,
                     "register the cli into OS Windows, to call anywhere", ""));
-            handlers.Add(new HandlersCLI("h", HandlersCLI.commandHelp, HandlersCLI.relevant.muyt,
+            handlers.Add(new HandlersCLI("h", HandlersCLI.commandHelp, HandlersCLI.relevant.optional,
                     "help, how to usage the cli", ""));
-            handlers.Add(new HandlersCLI("saveHelp", HandlersCLI.commandSaveUsageInTextFile, HandlersCLI.relevant.muyt,
+            handlers.Add(new HandlersCLI("saveHelp", HandlersCLI.commandSaveUsageInTextFile, HandlersCLI.relevant.optional,
                     "save in file README.txt the usage this cli", ""));
 
             Utils.IncludeExampleUsage("convertImage -inImageInput.png -outImageOutput -fbmp",

@@ -24,15 +24,15 @@ namespace generateIcoImage.Main
 
         public GenerateIcoMain(string[] args)
         {
-            handlers.Add(new HandlersCLI("in", commandGetNameImageINPUT, HandlersCLI.relevant.needed, "name image input", ""));
-            handlers.Add(new HandlersCLI("out", commandGetNameImageOUTPUT, HandlersCLI.relevant.needed, "naem image output", ""));
+            handlers.Add(new HandlersCLI("in", commandGetNameImageINPUT, HandlersCLI.relevant.optional, "name image input", ""));
+            handlers.Add(new HandlersCLI("out", commandGetNameImageOUTPUT, HandlersCLI.relevant.optional, "naem image output", ""));
             handlers.Add(new HandlersCLI("w", commandGetWIDTH, HandlersCLI.relevant.optional, "width of output image", ""));
             handlers.Add(new HandlersCLI("h", commandGetHEIGHT, HandlersCLI.relevant.optional, "height output image", ""));
-            handlers.Add(new HandlersCLI("all", commandAllImages, HandlersCLI.relevant.needed, "all images in current directory are be input images", ""));
+            handlers.Add(new HandlersCLI("all", commandAllImages, HandlersCLI.relevant.optional, "all images in current directory are be input images", ""));
 
-            handlers.Add(new HandlersCLI("help", HandlersCLI.commandHelp, HandlersCLI.relevant.needed, "help to how to usage", ""));
-            handlers.Add(new HandlersCLI("register", Utils.RegistryCLI, HandlersCLI.relevant.needed, "register this in OS", ""));
-            handlers.Add(new HandlersCLI("saveHelp", HandlersCLI.commandSaveUsageInTextFile, HandlersCLI.relevant.needed, "save in file README.txt the usage this cli", ""));
+            handlers.Add(new HandlersCLI("help", HandlersCLI.commandHelp, HandlersCLI.relevant.optional, "help to how to usage", ""));
+            handlers.Add(new HandlersCLI("register", Utils.RegistryCLI, HandlersCLI.relevant.optional, "register this in OS", ""));
+            handlers.Add(new HandlersCLI("saveHelp", HandlersCLI.commandSaveUsageInTextFile, HandlersCLI.relevant.optional, "save in file README.txt the usage this cli", ""));
 
             // Handlers must all be registered before this call, since parsing matches each
             // argument against the list as it stands.

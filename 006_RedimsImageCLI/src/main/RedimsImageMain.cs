@@ -27,18 +27,18 @@ namespace RedimsImageCLI.main
         public void Init(string[] args)
         {
             //■■■■■ register comands ■■■■■
-            handlers.Add(new HandlersCLI("w", commandWidth, relevant.required, "dims width image redims", "number integer"));
-            handlers.Add(new HandlersCLI("h", commandHeight, relevant.required, "dims height image redims", "number integer"));
-            handlers.Add(new HandlersCLI("in", commandGetNameImageOriginal, relevant.required, "input image original","" ));
-            handlers.Add(new HandlersCLI("out", commandNameImageRedims, relevant.required, "output image to redims", "text"));
-            handlers.Add(new HandlersCLI("pw", commandWidthPrctg, relevant.required, "prtg (%) of width image redims, relative as original image", "number double"));
-            handlers.Add(new HandlersCLI("ph", commandHeightPrctg, relevant.required, "prtg (%) of height image redims, relative as original image", "number double"));
-            handlers.Add(new HandlersCLI("all", commandAllImageRedims, relevant.required, "all images in directory current will be redims", "string"));
-            handlers.Add(new HandlersCLI("r", commandRenameImageRedims, relevant.required, "name of imagem redims", "text"));
+            handlers.Add(new HandlersCLI("w", commandWidth, relevant.optional, "dims width image redims", "number integer"));
+            handlers.Add(new HandlersCLI("h", commandHeight, relevant.optional, "dims height image redims", "number integer"));
+            handlers.Add(new HandlersCLI("in", commandGetNameImageOriginal, relevant.optional, "input image original","" ));
+            handlers.Add(new HandlersCLI("out", commandNameImageRedims, relevant.optional, "output image to redims", "text"));
+            handlers.Add(new HandlersCLI("pw", commandWidthPrctg, relevant.optional, "prtg (%) of width image redims, relative as original image", "number double"));
+            handlers.Add(new HandlersCLI("ph", commandHeightPrctg, relevant.optional, "prtg (%) of height image redims, relative as original image", "number double"));
+            handlers.Add(new HandlersCLI("all", commandAllImageRedims, relevant.optional, "all images in directory current will be redims", "string"));
+            handlers.Add(new HandlersCLI("r", commandRenameImageRedims, relevant.optional, "name of imagem redims", "text"));
             handlers.Add(new HandlersCLI("f", commandFormatImage, relevant.optional, "format to image redims", "PNG,JPEG, or BMP"));
-            handlers.Add(new HandlersCLI("help", HandlersCLI.commandHelp, relevant.required, "help usage cli", ""));
-            handlers.Add(new HandlersCLI("register", Utils.RegistryCLI, relevant.required, "register this cli to call anyWhere directory", ""));
-            handlers.Add(new HandlersCLI("saveHelp", HandlersCLI.commandSaveUsageInTextFile, relevant.required, "save in file README.txt the usage this cli", ""));
+            handlers.Add(new HandlersCLI("help", HandlersCLI.commandHelp, relevant.optional, "help usage cli", ""));
+            handlers.Add(new HandlersCLI("register", Utils.RegistryCLI, relevant.optional, "register this cli to call anyWhere directory", ""));
+            handlers.Add(new HandlersCLI("saveHelp", HandlersCLI.commandSaveUsageInTextFile, relevant.optional, "save in file README.txt the usage this cli", ""));
 
             //■■■■■ process the commands ■■■■■
             HandlersCLI.GetPropertiesOfCommands(handlers, args);

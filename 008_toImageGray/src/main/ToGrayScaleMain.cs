@@ -27,15 +27,15 @@ namespace toImageGray.main
 
         public ToGrayScaleMain(string[] args)
         {
-            handlers.Add(new HandlersCLI("in", new HandlersCLI.Handler(commandGetINPUTFile), HandlersCLI.relevant.required, "input file to convert in gray scale", ""));
-            handlers.Add(new HandlersCLI("out", new HandlersCLI.Handler(commandGetOUTPUTFile), HandlersCLI.relevant.required, "output file, in gray scale", ""));
-            handlers.Add(new HandlersCLI("all", new HandlersCLI.Handler(commandAllFiles), HandlersCLI.relevant.required, "convert all images in current directory", ""));
-            handlers.Add(new HandlersCLI("red", new HandlersCLI.Handler(commandRedScale), HandlersCLI.relevant.required, "convert images to red scale", ""));
-            handlers.Add(new HandlersCLI("green", new HandlersCLI.Handler(commandGreenScale), HandlersCLI.relevant.required, "convert images to green scale", ""));
-            handlers.Add(new HandlersCLI("blue", new HandlersCLI.Handler(commandBlueScale), HandlersCLI.relevant.required, "convert images to blue scale", ""));
-            handlers.Add(new HandlersCLI("help", new HandlersCLI.Handler(HandlersCLI.commandHelp), HandlersCLI.relevant.required, "help how usage this cli", ""));
-            handlers.Add(new HandlersCLI("register", new HandlersCLI.Handler(Utils.RegistryCLI), HandlersCLI.relevant.required, "register this cli in OS Windows", ""));
-            handlers.Add(new HandlersCLI("saveHelp", new HandlersCLI.Handler(HandlersCLI.commandSaveUsageInTextFile), HandlersCLI.relevant.required, "save in file README.txt the usage this cli", ""));
+            handlers.Add(new HandlersCLI("in", new HandlersCLI.Handler(commandGetINPUTFile), HandlersCLI.relevant.optional, "input file to convert in gray scale", ""));
+            handlers.Add(new HandlersCLI("out", new HandlersCLI.Handler(commandGetOUTPUTFile), HandlersCLI.relevant.optional, "output file, in gray scale", ""));
+            handlers.Add(new HandlersCLI("all", new HandlersCLI.Handler(commandAllFiles), HandlersCLI.relevant.optional, "convert all images in current directory", ""));
+            handlers.Add(new HandlersCLI("red", new HandlersCLI.Handler(commandRedScale), HandlersCLI.relevant.optional, "convert images to red scale", ""));
+            handlers.Add(new HandlersCLI("green", new HandlersCLI.Handler(commandGreenScale), HandlersCLI.relevant.optional, "convert images to green scale", ""));
+            handlers.Add(new HandlersCLI("blue", new HandlersCLI.Handler(commandBlueScale), HandlersCLI.relevant.optional, "convert images to blue scale", ""));
+            handlers.Add(new HandlersCLI("help", new HandlersCLI.Handler(HandlersCLI.commandHelp), HandlersCLI.relevant.optional, "help how usage this cli", ""));
+            handlers.Add(new HandlersCLI("register", new HandlersCLI.Handler(Utils.RegistryCLI), HandlersCLI.relevant.optional, "register this cli in OS Windows", ""));
+            handlers.Add(new HandlersCLI("saveHelp", new HandlersCLI.Handler(HandlersCLI.commandSaveUsageInTextFile), HandlersCLI.relevant.optional, "save in file README.txt the usage this cli", ""));
 
             Utils.IncludeExampleUsage(@".\toImageGray.exe -inImage1.png -outImageGray1.png", @"convert a Image1.png to a gray image: ImageGray1.png (formats in  valids: png,jpeg,gif, bmp; format out: jpeg)");
 

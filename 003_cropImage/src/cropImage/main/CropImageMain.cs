@@ -27,48 +27,48 @@ namespace cropImage.main
         {
             handlers.Add(
                 new HandlersCLI("in", commandGetImageINPUT,
-                        HandlersCLI.relevant.MANDATORY,
+                        HandlersCLI.relevant.obrigatory,
                     $"imagem INPUT para o crop", ""));
 
             handlers.Add(
                 new HandlersCLI("out", commandGetImageOUTPUT,
-                        HandlersCLI.relevant.MANDATORY,
+                        HandlersCLI.relevant.obrigatory,
                     $"imagem OUTPUT para o crop", ""));
 
             handlers.Add(
                 new HandlersCLI("x", commandGetCoordX,
-                        HandlersCLI.relevant.MANDATORY,
+                        HandlersCLI.relevant.obrigatory,
                     $"coordenada x (left) do crop", "integer"));
 
             handlers.Add(
                 new HandlersCLI("y", commandGetCoordY,
-                        HandlersCLI.relevant.MANDATORY,
+                        HandlersCLI.relevant.obrigatory,
                     $"coordenada y (top) do crop", "integer"));
 
             handlers.Add(
                 new HandlersCLI("w", commandGetWidth,
-                        HandlersCLI.relevant.MANDATORY,
+                        HandlersCLI.relevant.obrigatory,
                     $"dimensão x (width) do crop", "integer"));
 
             handlers.Add(
                 new HandlersCLI("h", commandGetHeight,
-                        HandlersCLI.relevant.MANDATORY,
+                        HandlersCLI.relevant.obrigatory,
                     $"dimensão y (height) do crop", "integer"));
 
             handlers.Add(
                 new HandlersCLI("help", HandlersCLI.commandHelp,
-                        HandlersCLI.relevant.IRRELEVANT,
+                        HandlersCLI.relevant.optional,
                     $"help de uso deste cli", ""));
 
             handlers.Add(
                 new HandlersCLI("register", Utils.RegistryCLI,
-                            HandlersCLI.relevant.IRRELEVANT,
+                            HandlersCLI.relevant.optional,
                     $"registra o cli no Sistema Operacional, para rodar em qualquer pasta deste computador, " +
                     $"e com notação simpplificada", ""));
 
             handlers.Add(
                 new HandlersCLI("saveToFile", HandlersCLI.commandSaveUsageInTextFile,
-                     HandlersCLI.relevant.IRRELEVANT, $"salva o help para um arquivo README.txt, para divulgação do cli", ""));
+                     HandlersCLI.relevant.optional, $"salva o help para um arquivo README.txt, para divulgação do cli", ""));
 
 
             // The handler callbacks fill the fields below as a side effect, and Processing reads
