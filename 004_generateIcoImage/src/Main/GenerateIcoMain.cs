@@ -150,7 +150,6 @@ namespace generateIcoImage.Main
             // Image data is stored as an embedded PNG, which the icon directory entry below points
             // to.
             System.Drawing.Bitmap image1 = new System.Drawing.Bitmap(image0, new System.Drawing.Size(size, size));
-            System.Drawing.Icon icon;
 
             using (var msImg = new MemoryStream())
             using (var msIco = new MemoryStream())
@@ -176,17 +175,9 @@ namespace generateIcoImage.Main
                     bw.Write(22); //18-21 offset of image data
                     bw.Write(msImg.ToArray()); // write image data
                     bw.Flush();
-                    // The stream must be rewound before Icon reads it, or it would start reading
-                    // at the end.
-                    bw.Seek(0, SeekOrigin.Begin);
 
-                    icon = new System.Drawing.Icon(msIco);
+                    File.WriteAllBytes(nameFileImageICO, msIco.ToArray());
                 }
-            }
-
-            using (var fs2 = new FileStream(nameFileImageICO, System.IO.FileMode.Create, System.IO.FileAccess.Write))
-            {
-                icon.Save(fs2);
             }
         }
 
@@ -233,8 +224,7 @@ namespace generateIcoImage.Main
             } 
             else
             {
-                System.Console.WriteLine("file: {0} não existe em  {1}", command, System.IO.Directory.GetCurrentDirectory());
-                System.Environment.Exit(1);
+                nameFileOut = command;
             }
             // Everything from the first dot on is dropped, so "a.b.png" becomes "a.ico".
             int findIndex = nameFileOut.IndexOf('.');
