@@ -218,24 +218,22 @@ namespace toImageGray.main
 
         public static void ImageGrayScale(ref Bitmap image)
         {
-            // Locking as Format24bppRgb gives three bytes per pixel in blue, green, red order,
-            // whatever the source format was.
-            System.Drawing.Imaging.BitmapData bmData = image.LockBits(new Rectangle(0, 0, image.Width, image.Height), System.Drawing.Imaging.ImageLockMode.ReadWrite, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
+            // Locking as Format32bppArgb gives four bytes per pixel in blue, green, red, alpha
+            // order, whatever the source format was.
+            System.Drawing.Imaging.BitmapData bmData = image.LockBits(new Rectangle(0, 0, image.Width, image.Height), System.Drawing.Imaging.ImageLockMode.ReadWrite, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
             IntPtr Scan0 = bmData.Scan0;
-            // Despite its name this holds the whole buffer size: row stride times height, so row
-            // padding is copied too.
+            // Despite its name this holds the whole buffer size: row stride times height; rows of
+            // four-byte pixels need no padding.
             int stride = Math.Abs(bmData.Stride) * image.Height;
             byte[] pixels = new byte[stride];
 
             Marshal.Copy(Scan0, pixels, 0, stride);
 
-            // Steps three bytes at a time from the start of the buffer without resetting at each
-            // row, so when the stride is padded past width*3 the triples drift off pixel
-            // boundaries on later rows.
-            for (int i = 0; i < pixels.Length; i += 3)
+            // Steps one pixel, four bytes, at a time from the start of the buffer.
+            for (int i = 0; i < pixels.Length; i += 4)
             {
-                // Skips any triple whose last byte would be the final byte of the buffer, so the
-                // last pixel is left unchanged even when it fits.
+                // The alpha byte of the last pixel is the final byte of the buffer, so every
+                // pixel passes this check.
                 if ((i + 3) < pixels.Length)
                 {
                     // The int cast keeps the sum from wrapping; for example 200+100+60 = 360, and
@@ -257,23 +255,23 @@ namespace toImageGray.main
 
         public static void ImageRedScale(ref Bitmap image)
         {
-            System.Drawing.Imaging.BitmapData bmData = image.LockBits(new Rectangle(0, 0, image.Width, image.Height), System.Drawing.Imaging.ImageLockMode.ReadWrite, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
+            System.Drawing.Imaging.BitmapData bmData = image.LockBits(new Rectangle(0, 0, image.Width, image.Height), System.Drawing.Imaging.ImageLockMode.ReadWrite, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
             IntPtr Scan0 = bmData.Scan0;
             int stride = Math.Abs(bmData.Stride) * image.Height;
             byte[] pixels = new byte[stride];
 
             Marshal.Copy(Scan0, pixels, 0, stride);
 
-            for (int i = 0; i < pixels.Length; i += 3)
+            for (int i = 0; i < pixels.Length; i += 4)
             {
                 if ((i + 3) < pixels.Length)
                 {
-                    // In Format24bppRgb memory order is blue, green, red, so this averages blue
-                    // and green and keeps red. For example, G=100 and R=60 become 80 each. The
+                    // In Format32bppArgb memory order is blue, green, red, so this averages blue
+                    // and green and keeps red. For example, B=100 and G=60 become 80 each. The
                     // byte sum is promoted to int, so it cannot overflow.
-                    byte tax = (byte)((pixels[i + 1] + pixels[i + 2]) / 2);
+                    byte tax = (byte)((pixels[i] + pixels[i + 1]) / 2);
+                    pixels[i] = tax;
                     pixels[i + 1] = tax;
-                    pixels[i + 2] = tax;
                 }
             }
 
@@ -284,14 +282,14 @@ namespace toImageGray.main
 
         public static void ImageGreenScale(ref Bitmap image)
         {
-            System.Drawing.Imaging.BitmapData bmData = image.LockBits(new Rectangle(0, 0, image.Width, image.Height), System.Drawing.Imaging.ImageLockMode.ReadWrite, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
+            System.Drawing.Imaging.BitmapData bmData = image.LockBits(new Rectangle(0, 0, image.Width, image.Height), System.Drawing.Imaging.ImageLockMode.ReadWrite, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
             IntPtr Scan0 = bmData.Scan0;
             int stride = Math.Abs(bmData.Stride) * image.Height;
             byte[] pixels = new byte[stride];
 
             Marshal.Copy(Scan0, pixels, 0, stride);
 
-            for (int i = 0; i < pixels.Length; i += 3)
+            for (int i = 0; i < pixels.Length; i += 4)
             {
                 if ((i + 3) < pixels.Length)
                 {
@@ -309,21 +307,21 @@ namespace toImageGray.main
 
         public static void ImageBlueScale(ref Bitmap image)
         {
-            System.Drawing.Imaging.BitmapData bmData = image.LockBits(new Rectangle(0, 0, image.Width, image.Height), System.Drawing.Imaging.ImageLockMode.ReadWrite, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
+            System.Drawing.Imaging.BitmapData bmData = image.LockBits(new Rectangle(0, 0, image.Width, image.Height), System.Drawing.Imaging.ImageLockMode.ReadWrite, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
             IntPtr Scan0 = bmData.Scan0;
             int stride = Math.Abs(bmData.Stride) * image.Height;
             byte[] pixels = new byte[stride];
 
             Marshal.Copy(Scan0, pixels, 0, stride);
 
-            for (int i = 0; i < pixels.Length; i += 3)
+            for (int i = 0; i < pixels.Length; i += 4)
             {
                 if ((i + 3) < pixels.Length)
                 {
-                    // Averages blue (i) and green (i+1) and leaves red (i+2) untouched.
-                    byte tax = (byte)((pixels[i] + pixels[i + 1]) / 2);
-                    pixels[i] = tax;
+                    // Averages green (i+1) and red (i+2) and leaves blue (i) untouched.
+                    byte tax = (byte)((pixels[i + 1] + pixels[i + 2]) / 2);
                     pixels[i + 1] = tax;
+                    pixels[i + 2] = tax;
                 }
             }
 
