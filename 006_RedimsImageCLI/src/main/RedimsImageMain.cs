@@ -75,9 +75,7 @@ namespace RedimsImageCLI.main
                 Bitmap imagem = new Bitmap(imageOriginal, width, height);
                 try
                 {
-                    // The chosen format name is appended after nameNewImage, which may already end
-                    // in ".png", giving names like "out.png.Png".
-                    FileStream fileImage = new FileStream($"{nameNewImage}.{formatImages.ToString()}", FileMode.Create, FileAccess.Write); ;
+                    FileStream fileImage = new FileStream(nameNewImage, FileMode.Create, FileAccess.Write); ;
                     imagem.Save(fileImage, formatImages);
                     fileImage.Close();
                     Console.WriteLine($"image redims to: {width}x{height}, name: {nameNewImage}");
@@ -115,9 +113,8 @@ namespace RedimsImageCLI.main
                         // written stay on disk.
                         for (int i = 0; i < images.Count; i++)
                         {
-                            // Named before this image is read, so it carries the width and height
-                            // left from the previous image when percentages are used.
-                            string nameGeneric = GetNameGenericImage(images[i]);
+                            // Named once this image's own width and height are computed.
+                            string nameGeneric = "";
                             try
                             {
                                 FileStream fileImageStream = new FileStream(images[i].FullName, FileMode.Open, FileAccess.Read);
@@ -128,6 +125,7 @@ namespace RedimsImageCLI.main
                                     width = (int)(imageOrig.Width * (prcWidth / 100));
                                 if (prcHeight != 0)
                                     height = (int)(imageOrig.Height * (prcHeight / 100));
+                                nameGeneric = GetNameGenericImage(images[i]);
                                 // The output lands in the same folder with a known extension, but
                                 // it is not added to the list, since images was filled before this
                                 // loop.
@@ -226,14 +224,8 @@ namespace RedimsImageCLI.main
             }
             else if (command != null && command != "")
             {
-                string dirCurrent = Directory.GetCurrentDirectory();
-                if (Utils.VerifyIfExistsFile(dirCurrent, ref command))
-                {
-                    nameNewImage = command;
-                    return true;
-                }
-                else
-                    return false;
+                nameNewImage = command;
+                return true;
             }
             else
                 return false;
