@@ -96,14 +96,12 @@ namespace rotateImage
           FileStream fsOut = new FileStream(this.imageOut, FileMode.Create, FileAccess.Write);
           rotatedImage.Save(fsOut, this.format);
           fsOut.Close();
-          // Incremented before printing, so the message shows the angle of the next copy, not the
-          // one just saved.
-          this.angleToRotate += this.incAngle;
 
           Console.WriteLine("image: {0} rotate {1} degrees, into output image: {2}", 
             this.imageIn, 
             this.angleToRotate.ToString("N2"), 
             this.imageOut);
+          this.angleToRotate += this.incAngle;
 
           this.imageOut = getImageAnonimous();
         }
@@ -165,14 +163,14 @@ namespace rotateImage
                 FileStream fsOut = new FileStream(imgNameOut, FileMode.Create, FileAccess.Write);
                 rotatedImage.Save(fsOut, this.format);
                 fsOut.Close();
-                // The angle is not reset between files, so with -n each next file continues from
-                // where the previous one ended.
-                this.angleToRotate += this.incAngle;
 
                 Console.WriteLine("image: {0} rotate to image: {1}, in {2} degrees", 
                   fiTemp.Name, 
                   imgNameOut,
                   this.angleToRotate);
+                // The angle is not reset between files, so with -n each next file continues from
+                // where the previous one ended.
+                this.angleToRotate += this.incAngle;
               }
             }catch(Exception ex){
               Console.WriteLine("error in processing image: {0}, error:  {1}", 
