@@ -171,10 +171,10 @@ namespace ImageTools.Tests
             var timer = new parser.TemporizadorParaDesempenho();
 
             timer.Begin();
-            Thread.Sleep(200);
+            Thread.Sleep(1000);
             timer.End();
 
-            Assert.InRange(timer.GetTime(), 200, 5000);
+            Assert.InRange(timer.GetTime(), 1000, 5000);
         }
     }
 }
