@@ -36,6 +36,15 @@ namespace ImageTools.Tests
             }
         }
 
+        /// <summary>A folder with a.png (20x10) and b.png (12x12), for the -all runs.</summary>
+        public static string TwoImages(Color? flat = null)
+        {
+            string folder = Folder();
+            Draw(folder, "a.png", 20, 10, flat);
+            Draw(folder, "b.png", 12, 12, flat);
+            return folder;
+        }
+
         public static Bitmap Load(string folder, string name)
         {
             return new Bitmap(new MemoryStream(File.ReadAllBytes(Path.Combine(folder, name))));

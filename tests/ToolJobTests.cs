@@ -30,15 +30,13 @@ namespace ImageTools.Tests
         [Fact]
         public void All_images_get_numbered_names()
         {
-            string folder = Cli.Folder();
-            Cli.Draw(folder, "a.png", 20, 10);
-            Cli.Draw(folder, "b.png", 12, 12);
+            string folder = Cli.TwoImages();
 
             var run = Cli.Run("changePalete", folder, "-all -b4");
 
             Assert.Equal(0, run.Code);
-            var sizes = new[] { "image0palete4bits.png", "image1palete4bits.png" }.Select(n => Cli.Load(folder, n).Size);
-            Assert.Equal(new[] { 12 * 12, 20 * 10 }, sizes.Select(s => s.Width * s.Height).OrderBy(a => a));
+            var widths = new[] { "image0palete4bits.png", "image1palete4bits.png" }.Select(n => Cli.Load(folder, n).Width);
+            Assert.Equal(new[] { 12, 20 }, widths.OrderBy(w => w));
         }
     }
 
@@ -63,9 +61,7 @@ namespace ImageTools.Tests
         [Fact]
         public void All_images_are_converted_to_the_f_format()
         {
-            string folder = Cli.Folder();
-            Cli.Draw(folder, "a.png", 20, 10);
-            Cli.Draw(folder, "b.png", 12, 12);
+            string folder = Cli.TwoImages();
 
             var run = Cli.Run("convertImage", folder, "-all -fgif");
 
@@ -140,9 +136,7 @@ namespace ImageTools.Tests
         [Fact]
         public void All_images_become_numbered_icos()
         {
-            string folder = Cli.Folder();
-            Cli.Draw(folder, "a.png", 20, 10);
-            Cli.Draw(folder, "b.png", 12, 12);
+            string folder = Cli.TwoImages();
 
             var run = Cli.Run("generateIcoImage", folder, "-all -w16");
 
@@ -182,9 +176,7 @@ namespace ImageTools.Tests
         [Fact]
         public void All_images_are_named_after_their_own_new_size()
         {
-            string folder = Cli.Folder();
-            Cli.Draw(folder, "a.png", 20, 10);
-            Cli.Draw(folder, "b.png", 12, 12);
+            string folder = Cli.TwoImages();
 
             var run = Cli.Run("RedimsImageCLI", folder, "-all -pw50 -ph50");
 
@@ -227,15 +219,13 @@ namespace ImageTools.Tests
         [Fact]
         public void All_images_are_turned_into_numbered_names()
         {
-            string folder = Cli.Folder();
-            Cli.Draw(folder, "a.png", 20, 10);
-            Cli.Draw(folder, "b.png", 12, 12);
+            string folder = Cli.TwoImages();
 
             var run = Cli.Run("rotateImage", folder, "-all -a45");
 
             Assert.Equal(0, run.Code);
-            var sizes = new[] { "imagemRotate0.png", "imagemRotate1.png" }.Select(n => Cli.Load(folder, n).Width);
-            Assert.Equal(new[] { 16, 21 }, sizes.OrderBy(w => w));
+            var widths = new[] { "imagemRotate0.png", "imagemRotate1.png" }.Select(n => Cli.Load(folder, n).Width);
+            Assert.Equal(new[] { 16, 21 }, widths.OrderBy(w => w));
         }
     }
 
@@ -280,9 +270,7 @@ namespace ImageTools.Tests
         [Fact]
         public void All_images_become_numbered_gray_jpegs()
         {
-            string folder = Cli.Folder();
-            Cli.Draw(folder, "a.png", 20, 10, Color.FromArgb(200, 100, 40));
-            Cli.Draw(folder, "b.png", 12, 12, Color.FromArgb(200, 100, 40));
+            string folder = Cli.TwoImages(Color.FromArgb(200, 100, 40));
 
             var run = Cli.Run("toImageGray", folder, "-all");
 
