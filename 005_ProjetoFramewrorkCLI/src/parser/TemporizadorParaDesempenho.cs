@@ -32,11 +32,7 @@ namespace parser
 		// convert times values in milliseconds unit
 		public long TimeActual(DateTime time)
 		{
-			return ( (time.Millisecond) 
-					+ (time.Second*1000) 
-					+ (time.Minute*1000*60) 
-					+ (time.Hour*1000*60*60) 
-				);
+			return ( time.Ticks / TimeSpan.TicksPerMillisecond );
 		}
 	}
 }

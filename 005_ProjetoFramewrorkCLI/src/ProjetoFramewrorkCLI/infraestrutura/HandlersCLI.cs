@@ -172,7 +172,7 @@ namespace ProjetoFramewrorkCLI.infraestrutura
                 {
                     if (args[x].Contains("-" + commands[y].shortKeyCommand))
                     {
-                        commands[y].command = args[x].Replace("-" + commands[y].shortKeyCommand, "");
+                        commands[y].command = args[x].Remove(args[x].IndexOf("-" + commands[y].shortKeyCommand), commands[y].shortKeyCommand.Length + 1);
                         commands[y].sucessInExecution = true;
 
                         commands[y].handlerCommand(commands[y].command);
@@ -191,15 +191,12 @@ namespace ProjetoFramewrorkCLI.infraestrutura
                 Environment.Exit(0);
             }
 
+            sucessInExecution = false;
             for (int x = 0; x < args.Length; x++)
             {
                 if (handlerCommand(args[x]))
                 {
                     sucessInExecution = true;
-                }
-                else
-                {
-                    sucessInExecution = false;
                 }
             }
         }

@@ -79,16 +79,16 @@ namespace ProjetoFramewrorkCLI.infraestrutura
 
         private static string getSubDir(int countSubDirs, string fullPathDirectoryTarget)
         {
-            int start = 0;
-            int index = 0;
+            int start = fullPathDirectoryTarget.Length - 1;
+            int index = -1;
 
-            // Keeps the first countSubs+1 path segments counted from the start. For "C:\a\b\c"
-            // with one "..\" the loop stops on the second backslash, at index 4, and returns
-            // "C:\a\".
-            for (int count = 0; count < (countSubDirs+1); count++)
+            // Drops the last countSubs path segments, counted from the end. For "C:\a\b\c"
+            // with one "..\" the loop stops on the last backslash, at index 6, and returns
+            // "C:\a\b\".
+            for (int count = 0; count < countSubDirs && start > -1; count++)
             {
-                index = fullPathDirectoryTarget.IndexOf(@"\", start);
-                start = index + 1;
+                index = fullPathDirectoryTarget.LastIndexOf(@"\", start);
+                start = index - 1;
 
             }
 
@@ -137,14 +137,15 @@ namespace ProjetoFramewrorkCLI.infraestrutura
             string opt = Console.ReadLine();
 
             // The comparison is exact and case-sensitive, so the prompt repeats until one option
-            // is typed exactly. Choosing the "no" option ends the process with code 0.
-            while (opt != opcaoSim && opt != opcaoNao)
+            // is typed exactly. Choosing the "no" option, or the end of the input, ends the process
+            // with code 0.
+            while (opt != null && opt != opcaoSim && opt != opcaoNao)
             {
                 Console.WriteLine("Invalid option. Enter with: {0} or {1}", opcaoSim, opcaoNao);
                 opt = Console.ReadLine();
             }
 
-            if (opt == opcaoNao)
+            if (opt == opcaoNao || opt == null)
                 Environment.Exit(0);
         }
 
@@ -154,9 +155,9 @@ namespace ProjetoFramewrorkCLI.infraestrutura
             string path = Environment.GetEnvironmentVariable("Path", EnvironmentVariableTarget.User);
             if (path == null)
                 path = string.Empty;
-            // Spaces are removed from both sides before the substring test, so entries that differ
-            // only in spacing count as already registered.
-            if (path.Replace(" ", "").Contains(currentDirectory.Replace(" ", "")))
+            // Spaces are removed from both sides before the entries are compared, so entries that
+            // differ only in spacing count as already registered.
+            if (path.Replace(" ", "").Split(';').Contains(currentDirectory.Replace(" ", "")))
             {
                 Console.WriteLine("cli already registred. operation cancel.");
                 Console.WriteLine("press ENTER to quit.");
@@ -178,7 +179,7 @@ namespace ProjetoFramewrorkCLI.infraestrutura
             return true;
         }
 
-        public static bool ReplaceInvalidChars(string command )
+        public static bool ReplaceInvalidChars(ref string command )
         {
             if (command == null || command.Length == 0)
                 return true;
@@ -244,7 +245,7 @@ namespace ProjetoFramewrorkCLI.infraestrutura
 
             FileInfo[] files = directoryInfo.GetFiles();
             for (int index = 0; index < files.Length; index++)
-                if (files[index].FullName.Contains(nameFile))
+                if (files[index].Name.Contains(nameFile))
                 {
                     return files[index].FullName;
                 }
