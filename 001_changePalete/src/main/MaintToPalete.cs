@@ -58,6 +58,9 @@ namespace changePalete.main
                     FileStream output = new FileStream(fileNameOUTPUT, FileMode.Create, FileAccess.Write);
 
                     Bitmap bitmap = new Bitmap(input);
+                    // SetPixel refuses indexed images, so those are converted on a 32 bit copy.
+                    if ((bitmap.PixelFormat & PixelFormat.Indexed) != 0)
+                        bitmap = new Bitmap(bitmap);
 
                     // Distinct colours go into a list, so Contains scans it linearly. Every
                     // distinct pixel colour gets a palette entry once, not once per pixel.
@@ -125,7 +128,7 @@ namespace changePalete.main
                         for (int i = 0; i < allFilesCurrentDirectory.Length; i++)
                         {
                             // The extension is lowercased first, so ".PNG" matches too. Only
-                            // ".png", ".jpeg" and ".bmp" are accepted.
+                            // ".png", ".jpeg", ".jpg" and ".bmp" are accepted.
                             if(ValidImageFile(allFilesCurrentDirectory[i].Extension.ToLower()))
                             {
                                 allImagesCurrentDirectory.Add(allFilesCurrentDirectory[i]);
@@ -142,6 +145,8 @@ namespace changePalete.main
                                 FileStream output = new FileStream(nameOutput, FileMode.Create, FileAccess.Write);
 
                                 Bitmap bitmap = new Bitmap(input);
+                                if ((bitmap.PixelFormat & PixelFormat.Indexed) != 0)
+                                    bitmap = new Bitmap(bitmap);
 
                                 List<Color> colorsImage = new List<Color>();
                                 for (int k = 0; k < bitmap.Width; k++)
@@ -168,6 +173,7 @@ namespace changePalete.main
                                     }
                                 }
                                 bitmap.Save(output, ImageFormat.Png);
+                                bitmap.Dispose();
 
                                 input.Close();
                                 output.Close();
@@ -315,10 +321,10 @@ namespace changePalete.main
                     {
                         Color original = Color.FromArgb(i, j, k);
 
-                        //multiplico com o fator de desnormalizacao das escalas
-                        int r = (int)(i * (maxByteColor / maskRed));
-                        int g = (int)(j * (maxByteColor / maskGreen));
-                        int b = (int)(k * (maxByteColor / maskBlue));
+                        //multiplico com o fator de desnormalizacao das escalas, o ultimo nivel e 255
+                        int r = (int)(i * (maxByteColor / Math.Max(maskRed - 1, 1)));
+                        int g = (int)(j * (maxByteColor / Math.Max(maskGreen - 1, 1)));
+                        int b = (int)(k * (maxByteColor / Math.Max(maskBlue - 1, 1)));
 
                         // Alpha is set to 255, so palette colours are fully opaque whatever the
                         // source alpha was.
@@ -332,8 +338,9 @@ namespace changePalete.main
             return paleta;
         }
         /// <summary>
-        /// Starts each channel at bitsPalheta / 3 bits, then adds extra bits to red first and green
-        /// second. With 8 bits: 2, 2, 2 makes 6, then red 3 makes 7, then green 3 makes 8.
+        /// Starts each channel at bitsPalheta / 3 bits, then adds the bits still missing to red first
+        /// and green second. With 8 bits: 2, 2, 2 makes 6, then red 3 makes 7, then green 3 makes 8;
+        /// with 6 bits: 2, 2, 2.
         /// </summary>
         static void GetMasksBitsRGBformatImageFile(int bitsPalheta, ref int maskRed, ref int maskGreen, ref int maskBlue)
         {
@@ -346,7 +353,7 @@ namespace changePalete.main
             countBitsPaletaInUse = divisorPalhetaForBitRed + divisorPalhetaForBitGreen + divisorPalhetaForBitBlue;
 
             //a partir de uma quantidade de bits todados, forma uma paleta para todos os tonds possíveis.
-            while (true)
+            while (countBitsPaletaInUse < bitsPalheta)
             {
                 divisorPalhetaForBitRed++;
                 countBitsPaletaInUse++;
@@ -385,6 +392,7 @@ namespace changePalete.main
             {
                 case ".png":
                 case ".jpeg":
+                case ".jpg":
                 case ".bmp":
                     return true;
                 default:
