@@ -98,14 +98,14 @@ namespace convertImage.main
                 {
                     imageOut = GetNameFileAnonimous();
                 }
-                // The input is decoded once from the stream and then opened again by path for
-                // saving.
+                // The input is decoded once from the stream and copied before the stream closes,
+                // so the output may even replace the input file.
                 FileStream file2 = new FileStream(imageIN, FileMode.Open, FileAccess.Read);
                 System.Drawing.Bitmap newImage = new Bitmap(file2);
+                Bitmap x = new Bitmap(newImage);
                 file2.Close();
                 file2 = new FileStream(imageOut, FileMode.Create, FileAccess.Write);
-                Bitmap x = new Bitmap(imageIN);
-                x.Save(file2, formatOut);
+                SaveImage(x, file2);
                 file2.Close();
                 Console.WriteLine(@"image: {0} convert to: {1}", imageIN, imageOut);
                 Environment.Exit(0);
@@ -120,14 +120,14 @@ namespace convertImage.main
                 {
                     List<string> imagesExtension = new List<string>()
                     {
-                        ".png", ".jpeg", ".gif", ".bmp", ".icon"
+                        ".png", ".jpeg", ".jpg", ".gif", ".bmp", ".icon"
                     };
                     List<FileInfo> imagesDirAct = new List<FileInfo>();
 
                     for (int i = 0; i<fileInfos.Length;i++)
                     {
                         // The comparison is lowercased, and only these exact extensions match. For
-                        // example, ".jpg" and ".ico" files are not picked up.
+                        // example, ".ico" files are not picked up.
                         if (imagesExtension.Contains(fileInfos[i].Extension.ToLower()))
                         {
                             imagesDirAct.Add(fileInfos[i]);
@@ -140,17 +140,19 @@ namespace convertImage.main
                         {
                             FileStream file2 = new FileStream(fileInfo.FullName, FileMode.Open, FileAccess.Read);
                             Bitmap bitmap = new Bitmap(file2);
+                            // The decoded bitmap is copied, so the input stream can be closed
+                            // before saving.
+                            Bitmap x = new Bitmap(bitmap);
                             file2.Close();
                             // Outputs are written to the current folder and numbered from the
                             // shared counter, for example imageConverted0.gif,
                             // imageConverted1.gif.
                             string imageOut1 = GetNameFileAnonimous();
                             file2 = new FileStream(imageOut1, FileMode.Create, FileAccess.Write);
-                            // The already decoded bitmap is copied, so the input stream can be
-                            // closed before saving.
-                            Bitmap x = new Bitmap(bitmap);
-                            x.Save(file2, formatOut);
+                            SaveImage(x, file2);
                             file2.Close();
+                            bitmap.Dispose();
+                            x.Dispose();
                             Console.WriteLine(@"image: {0} converted to: {1}",fileInfo.Name, imageOut1);
                         }
                         Console.WriteLine("all images processed");
@@ -172,6 +174,34 @@ namespace convertImage.main
                     Environment.Exit(1);
                 }
             }
+        }
+
+        /// <summary>
+        /// GDI+ has no icon encoder, so an icon is written as an .ico whose one entry holds the
+        /// image as PNG.
+        /// </summary>
+        private void SaveImage(Bitmap image, Stream output)
+        {
+            if (!formatOut.Equals(ImageFormat.Icon))
+            {
+                image.Save(output, formatOut);
+                return;
+            }
+            MemoryStream png = new MemoryStream();
+            image.Save(png, ImageFormat.Png);
+            BinaryWriter bw = new BinaryWriter(output);
+            bw.Write((short)0); //reserved
+            bw.Write((short)1); //image type, 1 = icon
+            bw.Write((short)1); //number of images
+            bw.Write((byte)(image.Width < 256 ? image.Width : 0)); //width, 0 = 256 or more
+            bw.Write((byte)(image.Height < 256 ? image.Height : 0)); //height, 0 = 256 or more
+            bw.Write((short)0); //number of colors, reserved
+            bw.Write((short)0); //color planes
+            bw.Write((short)32); //bits per pixel
+            bw.Write((int)png.Length); //size of image data
+            bw.Write(22); //offset of image data, after the header and the one entry
+            bw.Write(png.ToArray());
+            bw.Flush();
         }
 
         private string GetNameFileAnonimous()
@@ -215,15 +245,15 @@ namespace convertImage.main
             {
                 command = command + ".png";
                 this.imageOut = command;
-                this.formatText = ".png";
+                this.formatText = "png";
                 formatOut = ImageFormat.Png;
                 return true;
             }
             else
             {
-                // The extension is everything after the first dot. For example, "a.b.png" yields
-                // "b.png", which hits the default case and exits.
-                string commandFormatText = command.Substring(command.IndexOf(".") + 1);
+                // The extension is everything after the last dot. For example, "a.b.png" yields
+                // "png".
+                string commandFormatText = command.Substring(command.LastIndexOf(".") + 1);
                 this.formatText = commandFormatText;
                 this.imageOut = command;
                 // The match is case-insensitive, but imageOut keeps the name exactly as typed.

@@ -24,7 +24,7 @@ namespace convertImage.testes
         {
             // Each ConvertImageMain constructor ends in Environment.Exit, so only one scenario can
             // run per process.
-            string command = @"-inimage1.png -outimage1.jpeg fjpeg";
+            string command = @"-inimage1.png -outimage1.jpeg -fjpeg";
             ConvertImageMain convertImageMain = new ConvertImageMain(command.Split(' '));
            
         }
