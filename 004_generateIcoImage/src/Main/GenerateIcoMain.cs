@@ -121,6 +121,7 @@ namespace generateIcoImage.Main
             {
                 case ".png":
                 case ".jpeg":
+                case ".jpg":
                 case ".gif":
                 case ".bmp":
                     return true;
@@ -138,9 +139,6 @@ namespace generateIcoImage.Main
         {
             System.IO.FileStream fs = new System.IO.FileStream(nameFileInput, System.IO.FileMode.Open, System.IO.FileAccess.Read);
             System.Drawing.Bitmap image0 = new System.Drawing.Bitmap(fs);
-            // The stream is closed as soon as the bitmap is built; the bitmap is used later, after
-            // this point.
-            fs.Close();
             // A width of zero or below keeps the input width, so a 300x200 picture becomes
             // 300x300.
             if (size <= 0)
@@ -150,6 +148,8 @@ namespace generateIcoImage.Main
             // Image data is stored as an embedded PNG, which the icon directory entry below points
             // to.
             System.Drawing.Bitmap image1 = new System.Drawing.Bitmap(image0, new System.Drawing.Size(size, size));
+            // The stream stays open until the resized copy is built from the bitmap read from it.
+            fs.Close();
 
             using (var msImg = new MemoryStream())
             using (var msIco = new MemoryStream())
@@ -161,10 +161,9 @@ namespace generateIcoImage.Main
                     bw.Write((short)0); //0-1 reserved
                     bw.Write((short)1); //2-3 image type, 1 = icon, 2 = cursor
                     bw.Write((short)1); //4-5 number of images
-                    // Width and height are single bytes, so only the low byte of size is kept: 256
-                    // is written as 0, and 300 is written as 44.
-                    bw.Write((byte)size); //6 image width
-                    bw.Write((byte)size); //7 image height
+                    // Width and height are single bytes, so 256 and more are written as 0.
+                    bw.Write((byte)(size < 256 ? size : 0)); //6 image width
+                    bw.Write((byte)(size < 256 ? size : 0)); //7 image height
                     bw.Write((byte)0); //8 number of colors
                     bw.Write((byte)0); //9 reserved
                     bw.Write((short)0); //10-11 color planes
@@ -179,6 +178,8 @@ namespace generateIcoImage.Main
                     File.WriteAllBytes(nameFileImageICO, msIco.ToArray());
                 }
             }
+            image0.Dispose();
+            image1.Dispose();
         }
 
         private string GetNameImageAnonimous()
