@@ -78,9 +78,10 @@ namespace rotateImage
       }
 
       try{
+        // A name given without a dot takes the extension of the output format.
+        if(!this.imageOut.Contains(".")) this.imageOut += "." + this.format.ToString().ToLower();
         FileStream f = new FileStream(this.imageIn, FileMode.Open, FileAccess.Read);
         Bitmap bitmap = new Bitmap(f);
-        f.Close();
         if(this.nCountImages > 1)
         {
           // With several copies the -out name is replaced by generated names, and the extension
@@ -96,6 +97,7 @@ namespace rotateImage
           FileStream fsOut = new FileStream(this.imageOut, FileMode.Create, FileAccess.Write);
           rotatedImage.Save(fsOut, this.format);
           fsOut.Close();
+          rotatedImage.Dispose();
 
           Console.WriteLine("image: {0} rotate {1} degrees, into output image: {2}", 
             this.imageIn, 
@@ -105,6 +107,8 @@ namespace rotateImage
 
           this.imageOut = getImageAnonimous();
         }
+        // The bitmap reads from its stream, so the stream is closed only after the last copy.
+        f.Close();
 
         Environment.Exit(0);
       }
@@ -130,11 +134,12 @@ namespace rotateImage
         List<FileInfo> listImagesFiles = new List<FileInfo>();
         foreach(FileInfo fiTemp in filesInDir)
         {
-          // Matching is exact and case sensitive, so ".PNG" and ".jpg" files are skipped.
-          switch (fiTemp.Extension)
+          // Matching is on the lowercased extension, so ".PNG" and ".jpg" files are taken too.
+          switch (fiTemp.Extension.ToLower())
           {
             case ".png": break;
             case ".jpeg": break;
+            case ".jpg": break;
             case ".gif": break;
             case ".bmp": break;
             default:continue;
@@ -151,9 +156,6 @@ namespace rotateImage
               FileStream f = new FileStream(fiTemp.FullName, FileMode.Open, FileAccess.Read);
               Bitmap bitmap = new Bitmap(f);
 
-              // Stream is closed after the Bitmap is built from it; later use of the bitmap still
-              // reads from that stream.
-              f.Close();
               for(int i = 0; i< nCountImages; i ++)
               {
                 Bitmap rotatedImage = RotateImage(bitmap, (float)this.angleToRotate);
@@ -163,6 +165,7 @@ namespace rotateImage
                 FileStream fsOut = new FileStream(imgNameOut, FileMode.Create, FileAccess.Write);
                 rotatedImage.Save(fsOut, this.format);
                 fsOut.Close();
+                rotatedImage.Dispose();
 
                 Console.WriteLine("image: {0} rotate to image: {1}, in {2} degrees", 
                   fiTemp.Name, 
@@ -172,6 +175,9 @@ namespace rotateImage
                 // where the previous one ended.
                 this.angleToRotate += this.incAngle;
               }
+              // The bitmap reads from its stream, so the stream is closed only after the last copy.
+              f.Close();
+              bitmap.Dispose();
             }catch(Exception ex){
               Console.WriteLine("error in processing image: {0}, error:  {1}", 
                 fiTemp, 
@@ -193,9 +199,9 @@ namespace rotateImage
       // sem arquivos em diretorio
       else
       {
-        // An empty folder exits with 0, while a folder with no matching images exits with 1.
+        // An empty folder exits with 1, just like a folder with no matching images.
         Console.WriteLine("none files in directory: {0} found!", currentDirectory);
-        Environment.Exit(0);
+        Environment.Exit(1);
       }
     }
   }
@@ -238,6 +244,10 @@ namespace rotateImage
     // The first copy is already turned by one step, so copies land at step, 2*step ... n*step; the
     // last one reaches a full turn, not zero.
     this.incAngle = this.angleToRotate;
+
+    // An angle given before -n is divided for the n images again, as when -a comes after -n.
+    HandlersCLI angle = handlers.Find((h) => h.shortKeyCommand == "a");
+    if(angle.sucessInExecution) commandGetRotateAngle(angle.command);
     return true;
   }
 
@@ -282,10 +292,9 @@ namespace rotateImage
 
   private bool commandGetImageOUT(string command)
   {
-    //valida default de extensao
+    //valida default de extensao: Processing adds the extension of the output format
     if(!command.Contains("."))
     {
-      command +=".png";
       this.imageOut = command;
       return true;
     }
@@ -320,8 +329,7 @@ namespace rotateImage
     }
     else if (this.nCountImages > 1)
     {
-      // Divides by the count only if -n was handled before -a; in the other order this value is
-      // later overwritten by 360/n, so the given angle is lost.
+      // Divides by the count once -n is handled; an -a given before -n is handled again by -n.
       this.angleToRotate = Utils.FormatDoubleEntry(command) / this.nCountImages; //fracionar angulo para n imagens
     }
 
