@@ -126,9 +126,10 @@ namespace toImageGray.main
                         List<System.IO.FileInfo> filesImagens = new List<System.IO.FileInfo>();
                         for (int i = 0; i < files.Length; i++)
                         {
-                            // The match is exact and case-sensitive, so ".PNG" and ".jpg" files
-                            // are skipped.
-                            if (isFormatImageFile(files[i].Extension))
+                            // The match is on the lowercased extension, so ".PNG" and ".jpg" files
+                            // are taken too. Numbered outputs of an earlier run are not, since this
+                            // run writes over them.
+                            if (isFormatImageFile(files[i].Extension.ToLower()) && !(files[i].Name.StartsWith(nameImageAnonimous) && files[i].Extension == ".jpeg"))
                             {
                                 filesImagens.Add(files[i]);
                             }
@@ -165,6 +166,7 @@ namespace toImageGray.main
                                 }
 
                                 bitmap.Save(fsImageOUTPUT, System.Drawing.Imaging.ImageFormat.Jpeg);
+                                bitmap.Dispose();
 
                                 fsImageINPUT.Close();
                                 fsImageOUTPUT.Close();
@@ -201,6 +203,7 @@ namespace toImageGray.main
             {
                 case ".png":
                 case ".jpeg":
+                case ".jpg":
                 case ".bmp":
                 case ".gif":
                     return true;
@@ -351,10 +354,10 @@ namespace toImageGray.main
 
         private bool commandGetOUTPUTFile(string command)
         {
-            // A name with no dot gets ".png" appended, even though the data written is JPEG.
+            // A name with no dot gets ".jpeg" appended, since the data written is JPEG.
             if (command.IndexOf(".") == -1)
             {
-                nameOUTPUTFile = command + ".png";
+                nameOUTPUTFile = command + ".jpeg";
                 return true;
             }
             else if (!Utils.VerifyIfExistsFile(System.IO.Directory.GetCurrentDirectory(), ref command))
