@@ -90,9 +90,6 @@ namespace cropImage.main
             try
             {
                 var streamIN = new FileStream(fileNameIN, FileMode.Open, FileAccess.Read);
-                // FileMode.Create truncates an existing output file as soon as it is opened,
-                // before the input image is decoded.
-                var streamOUT = new FileStream(fileNameOUT, FileMode.Create, FileAccess.Write);
                 var imageIn = new Bitmap(streamIN);
                 // The target is a new width x height bitmap. For example, -x20 -y20 -w30 -h30
                 // copies source pixels 20 to 49 on both axes into a 30x30 image placed at (0,0).
@@ -105,17 +102,17 @@ namespace cropImage.main
                     new Rectangle(left, top, width, height),
                     GraphicsUnit.Pixel);
                
-                // The format is taken from the input file's extension, compared in lowercase.
-                // Anything other than the four listed extensions, including ".jpg", is saved as
-                // PNG.
+                // The format is taken from the output file's extension, compared in lowercase.
+                // Anything other than the listed extensions is saved as PNG.
                 ImageFormat format = ImageFormat.Png;
-                FileInfo fileNameInfo = new FileInfo(fileNameIN);
+                FileInfo fileNameInfo = new FileInfo(fileNameOUT);
                 switch (fileNameInfo.Extension.ToLower())
                 {
                     case ".png":
                         format = ImageFormat.Png;
                         break;
                     case ".jpeg":
+                    case ".jpg":
                         format = ImageFormat.Jpeg;
                         break;
                     case ".gif":
@@ -128,6 +125,9 @@ namespace cropImage.main
                         format = ImageFormat.Png;
                         break;
                 }
+                // FileMode.Create truncates an existing output file, so it is opened only once the
+                // crop is ready to be saved.
+                var streamOUT = new FileStream(fileNameOUT, FileMode.Create, FileAccess.Write);
                 image.Save(streamOUT, format);
                 streamIN.Close();
                 streamOUT.Close();
@@ -140,8 +140,9 @@ namespace cropImage.main
             catch (Exception ex)
             {
                 // Any failure while opening, decoding, drawing or saving ends up here. The message
-                // is printed and the constructor then returns.
+                // is printed and the process ends with exit code 1.
                 Console.WriteLine($"erro no processamento da imagem: {fileNameIN}, mensagem de erro: {ex.Message}");
+                Environment.Exit(1);
             }
 
         }
