@@ -58,23 +58,23 @@ namespace RedimsImageCLI.main
             //■■■■■ imageOriginal + dims ■■■■■
             if ((width <= 0 || height <= 0) && (prcWidth == 0 || prcHeight == 0))
             {
-                Console.WriteLine($"width: {width} , height: {height}, prctg width: {prcWidth * 100}%, prctg height: {prcHeight * 100}%, is invalid to determinate dimensions os images outupt");
+                Console.WriteLine($"width: {width} , height: {height}, prctg width: {prcWidth}%, prctg height: {prcHeight}%, is invalid to determinate dimensions os images outupt");
                 Environment.Exit(1);
             }
 
             //■■■■■ only one image ■■■■■
             if (!allImages && nameNewImage != null)
             {
-                // Width and height are recomputed from this image when a percentage is set, so a
-                // percentage overrides -w or -h for that side.
-                Bitmap imageOriginal = new Bitmap(nameImageOriginal);
-                if (prcWidth != 0)
-                    width = (int)(imageOriginal.Width * (prcWidth / 100));
-                if (prcHeight != 0)
-                    height = (int)(imageOriginal.Height * (prcHeight / 100));
-                Bitmap imagem = new Bitmap(imageOriginal, width, height);
                 try
                 {
+                    // Width and height are recomputed from this image when a percentage is set, so a
+                    // percentage overrides -w or -h for that side.
+                    Bitmap imageOriginal = new Bitmap(nameImageOriginal);
+                    if (prcWidth != 0)
+                        width = (int)(imageOriginal.Width * (prcWidth / 100));
+                    if (prcHeight != 0)
+                        height = (int)(imageOriginal.Height * (prcHeight / 100));
+                    Bitmap imagem = new Bitmap(imageOriginal, width, height);
                     FileStream fileImage = new FileStream(nameNewImage, FileMode.Create, FileAccess.Write); ;
                     imagem.Save(fileImage, formatImages);
                     fileImage.Close();
@@ -100,10 +100,10 @@ namespace RedimsImageCLI.main
                 //■■■■■ images to process ■■■■■
                 if (filesInDirectory.Length != 0)
                 {
-                    // Only .png, .jpeg and .bmp are picked up; the comparison is case-insensitive,
-                    // but ".jpg" is not in the list.
+                    // Only .png, .jpeg, .jpg and .bmp are picked up; the comparison is
+                    // case-insensitive.
                     for (int i = 0; i < filesInDirectory.Length; i++)
-                        if (filesInDirectory[i].Extension.ToLower() == ".png" || filesInDirectory[i].Extension.ToLower() == ".jpeg" || filesInDirectory[i].Extension.ToLower() == ".bmp")
+                        if (filesInDirectory[i].Extension.ToLower() == ".png" || filesInDirectory[i].Extension.ToLower() == ".jpeg" || filesInDirectory[i].Extension.ToLower() == ".jpg" || filesInDirectory[i].Extension.ToLower() == ".bmp")
                             images.Add(filesInDirectory[i]);
 
                     //■■■■■ processing ■■■■■
@@ -134,6 +134,8 @@ namespace RedimsImageCLI.main
                                 imgRedims.Save(fileImgRedims, formatImages);
                                 fileImgRedims.Close();
                                 fileImageStream.Close();
+                                imgRedims.Dispose();
+                                imageOrig.Dispose();
                             }
                             catch (Exception exp)
                             {
@@ -168,8 +170,8 @@ namespace RedimsImageCLI.main
         private string GetNameGenericImage(FileInfo fileImageInfo)
         {
             string name = fileImageInfo.Name;
-            // Replace removes every occurrence of the extension text, not only the trailing one.
-            name = name.Replace(fileImageInfo.Extension, "");
+            // Only the trailing extension is removed from the name.
+            name = Path.GetFileNameWithoutExtension(name);
             return name + "_" + width.ToString() + "xx" + height.ToString() + fileImageInfo.Extension;
         }
 
@@ -267,7 +269,7 @@ namespace RedimsImageCLI.main
         }
         /// <summary>
         /// The format name is checked case-insensitively against PNG, JPEG and BMP; anything else
-        /// ends the process with exit code 0.
+        /// ends the process with exit code 1.
         /// </summary>
         private bool commandFormatImage(string command)
         {
@@ -276,7 +278,7 @@ namespace RedimsImageCLI.main
             if (formatsImages.FindIndex(k => k.Equals(command.ToString().ToUpper())) == -1)
             {
                 Console.WriteLine("format invalid to image, must be: png, jpeg, bmp");
-                Environment.Exit(0);
+                Environment.Exit(1);
             }
 
             switch (command.ToUpper())
