@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using ProjetoFramewrorkCLI.infraestrutura;
 using toImageGray.main;
@@ -112,7 +113,10 @@ namespace ImageTools.Tests
         public void GeneratePalete_counts_its_colours_by_bits()
         {
             Assert.Equal(16, changePalete.main.MaintToPalete.GeneratePalete(4).Count);
+            Assert.Equal(64, changePalete.main.MaintToPalete.GeneratePalete(6).Count);
             Assert.Equal(256, changePalete.main.MaintToPalete.GeneratePalete(8).Count);
+            Assert.Equal(4096, changePalete.main.MaintToPalete.GeneratePalete(12).Count);
+            Assert.Contains(Color.White.ToArgb(), changePalete.main.MaintToPalete.GeneratePalete(8).Select(c => c.ToArgb()));
         }
 
         [Fact]
@@ -162,7 +166,26 @@ namespace ImageTools.Tests
             Assert.Equal("", Utils.ExactDirectory("", existing));
             Assert.Equal(existing, Utils.ExactDirectory(existing, "ignored"));
             Assert.Equal("", Utils.ExactDirectory(Path.Combine(existing, Guid.NewGuid().ToString("N")), existing));
-            Assert.Equal(@"C:\a\b\", Utils.ExactDirectory(@"..\..\x", @"C:\a\b\c"));
+            Assert.Equal(@"C:\a\b\", Utils.ExactDirectory(@"..\x", @"C:\a\b\c"));
+            Assert.Equal(@"C:\a\", Utils.ExactDirectory(@"..\..\x", @"C:\a\b\c"));
+        }
+
+        [Fact]
+        public void GetFileInDirectoryCurrent_matches_file_names_not_the_folder_path()
+        {
+            string folder = Cli.Folder();
+            File.WriteAllText(Path.Combine(folder, "notes.txt"), "");
+            string current = Directory.GetCurrentDirectory();
+            Directory.SetCurrentDirectory(folder);
+            try
+            {
+                Assert.Null(Utils.GetFileInDirectoryCurrent("imagetools"));
+                Assert.Equal(Path.Combine(folder, "notes.txt"), Utils.GetFileInDirectoryCurrent("notes"));
+            }
+            finally
+            {
+                Directory.SetCurrentDirectory(current);
+            }
         }
 
         [Fact]

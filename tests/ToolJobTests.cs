@@ -28,15 +28,16 @@ namespace ImageTools.Tests
         }
 
         [Fact]
-        public void All_images_get_numbered_names()
+        public void All_images_get_numbered_names_indexed_ones_too()
         {
             string folder = Cli.TwoImages();
+            new Bitmap(8, 8, PixelFormat.Format8bppIndexed).Save(Path.Combine(folder, "c.bmp"), ImageFormat.Bmp);
 
             var run = Cli.Run("changePalete", folder, "-all -b4");
 
             Assert.Equal(0, run.Code);
-            var widths = new[] { "image0palete4bits.png", "image1palete4bits.png" }.Select(n => Cli.Load(folder, n).Width);
-            Assert.Equal(new[] { 12, 20 }, widths.OrderBy(w => w));
+            var widths = new[] { "image0palete4bits.png", "image1palete4bits.png", "image2palete4bits.png" }.Select(n => Cli.Load(folder, n).Width);
+            Assert.Equal(new[] { 8, 12, 20 }, widths.OrderBy(w => w));
         }
     }
 
@@ -56,6 +57,30 @@ namespace ImageTools.Tests
             Assert.Equal(ImageFormat.Bmp.Guid, result.RawFormat.Guid);
             Assert.Equal(new Size(64, 40), result.Size);
             Assert.Equal(Cli.Pattern(5, 7).ToArgb(), result.GetPixel(5, 7).ToArgb());
+        }
+
+        [Fact]
+        public void An_image_converted_over_itself_keeps_its_pixels()
+        {
+            string folder = Cli.Folder();
+            Cli.Draw(folder, "image1.png", 64, 40);
+
+            var run = Cli.Run("convertImage", folder, "-inimage1.png -outimage1.png");
+
+            Assert.Equal(0, run.Code);
+            Assert.Equal(Cli.Pattern(5, 7).ToArgb(), Cli.Load(folder, "image1.png").GetPixel(5, 7).ToArgb());
+        }
+
+        [Fact]
+        public void The_icon_format_writes_an_ico_holding_the_image()
+        {
+            string folder = Cli.Folder();
+            Cli.Draw(folder, "image1.png", 32, 32);
+
+            var run = Cli.Run("convertImage", folder, "-inimage1.png -outx.icon");
+
+            Assert.Equal(0, run.Code);
+            GenerateIcoImageJobs.AssertIco(folder, "x.icon", 32);
         }
 
         [Fact]
@@ -89,6 +114,18 @@ namespace ImageTools.Tests
         }
 
         [Fact]
+        public void The_out_extension_gives_the_format()
+        {
+            string folder = Cli.Folder();
+            Cli.Draw(folder, "image1.png", 64, 40);
+
+            var run = Cli.Run("cropImage", folder, "-inimage1.png -outc.jpeg -x20 -y10 -w30 -h15");
+
+            Assert.Equal(0, run.Code);
+            Assert.Equal(ImageFormat.Jpeg.Guid, Cli.Load(folder, "c.jpeg").RawFormat.Guid);
+        }
+
+        [Fact]
         public void An_existing_output_is_kept_on_n_and_overwritten_on_y()
         {
             string folder = Cli.Folder();
@@ -109,7 +146,7 @@ namespace ImageTools.Tests
     public class GenerateIcoImageJobs
     {
         /// <summary>Header, one entry of the size asked for, then a PNG of that size at offset 22.</summary>
-        static void AssertIco(string folder, string name, int size)
+        internal static void AssertIco(string folder, string name, int size)
         {
             byte[] ico = File.ReadAllBytes(Path.Combine(folder, name));
             Assert.Equal(new short[] { 0, 1, 1 }, new[] { 0, 2, 4 }.Select(i => BitConverter.ToInt16(ico, i)));
@@ -134,15 +171,17 @@ namespace ImageTools.Tests
         }
 
         [Fact]
-        public void All_images_become_numbered_icos()
+        public void All_images_become_numbered_icos_jpg_ones_too()
         {
             string folder = Cli.TwoImages();
+            Cli.Load(folder, "a.png").Save(Path.Combine(folder, "c.jpg"), ImageFormat.Jpeg);
 
             var run = Cli.Run("generateIcoImage", folder, "-all -w16");
 
             Assert.Equal(0, run.Code);
             AssertIco(folder, "imgOutPut0.ico", 16);
             AssertIco(folder, "imgOutPut1.ico", 16);
+            AssertIco(folder, "imgOutPut2.ico", 16);
         }
     }
 
@@ -174,15 +213,17 @@ namespace ImageTools.Tests
         }
 
         [Fact]
-        public void All_images_are_named_after_their_own_new_size()
+        public void All_images_are_named_after_their_own_new_size_jpg_ones_too()
         {
             string folder = Cli.TwoImages();
+            Cli.Load(folder, "b.png").Save(Path.Combine(folder, "c.jpg"), ImageFormat.Jpeg);
 
             var run = Cli.Run("RedimsImageCLI", folder, "-all -pw50 -ph50");
 
             Assert.Equal(0, run.Code);
             Assert.Equal(new Size(10, 5), Cli.Load(folder, "a_10xx5.png").Size);
             Assert.Equal(new Size(6, 6), Cli.Load(folder, "b_6xx6.png").Size);
+            Assert.Equal(new Size(6, 6), Cli.Load(folder, "c_6xx6.jpg").Size);
         }
     }
 
@@ -277,6 +318,11 @@ namespace ImageTools.Tests
             Assert.Equal(0, run.Code);
             AssertEveryPixelNear(Cli.Load(folder, "imageGray0.jpeg"), Color.FromArgb(113, 113, 113));
             AssertEveryPixelNear(Cli.Load(folder, "imageGray1.jpeg"), Color.FromArgb(113, 113, 113));
+
+            var again = Cli.Run("toImageGray", folder, "-all");
+
+            Assert.Equal(0, again.Code);
+            Assert.Equal(new[] { "a.png", "b.png", "imageGray0.jpeg", "imageGray1.jpeg" }, Directory.GetFiles(folder).Select(Path.GetFileName).OrderBy(n => n));
         }
     }
 }
