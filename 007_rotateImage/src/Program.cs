@@ -81,7 +81,12 @@ namespace rotateImage
         // A name given without a dot takes the extension of the output format.
         if(!this.imageOut.Contains(".")) this.imageOut += "." + this.format.ToString().ToLower();
         FileStream f = new FileStream(this.imageIn, FileMode.Open, FileAccess.Read);
-        Bitmap bitmap = new Bitmap(f);
+        // The file is read into memory, since GDI+ may read the bitmap's stream again after the
+        // file is closed.
+        MemoryStream m = new MemoryStream();
+        f.CopyTo(m);
+        Bitmap bitmap = new Bitmap(m);
+        f.Close();
         if(this.nCountImages > 1)
         {
           // With several copies the -out name is replaced by generated names, and the extension
@@ -107,8 +112,6 @@ namespace rotateImage
 
           this.imageOut = getImageAnonimous();
         }
-        // The bitmap reads from its stream, so the stream is closed only after the last copy.
-        f.Close();
 
         Environment.Exit(0);
       }
@@ -154,8 +157,13 @@ namespace rotateImage
           {
             try{
               FileStream f = new FileStream(fiTemp.FullName, FileMode.Open, FileAccess.Read);
-              Bitmap bitmap = new Bitmap(f);
+              // The file is read into memory, since GDI+ may read the bitmap's stream again after
+              // the file is closed; an output may then replace this very file.
+              MemoryStream m = new MemoryStream();
+              f.CopyTo(m);
+              Bitmap bitmap = new Bitmap(m);
 
+              f.Close();
               for(int i = 0; i< nCountImages; i ++)
               {
                 Bitmap rotatedImage = RotateImage(bitmap, (float)this.angleToRotate);
@@ -175,8 +183,6 @@ namespace rotateImage
                 // where the previous one ended.
                 this.angleToRotate += this.incAngle;
               }
-              // The bitmap reads from its stream, so the stream is closed only after the last copy.
-              f.Close();
               bitmap.Dispose();
             }catch(Exception ex){
               Console.WriteLine("error in processing image: {0}, error:  {1}", 

@@ -128,8 +128,9 @@ namespace changePalete.main
                         for (int i = 0; i < allFilesCurrentDirectory.Length; i++)
                         {
                             // The extension is lowercased first, so ".PNG" matches too. Only
-                            // ".png", ".jpeg", ".jpg" and ".bmp" are accepted.
-                            if(ValidImageFile(allFilesCurrentDirectory[i].Extension.ToLower()))
+                            // ".png", ".jpeg", ".jpg" and ".bmp" are accepted. Numbered outputs of an
+                            // earlier run with these bits are not, since this run writes over them.
+                            if(ValidImageFile(allFilesCurrentDirectory[i].Extension.ToLower()) && !(allFilesCurrentDirectory[i].Name.StartsWith(nameFileImageAnonimous) && allFilesCurrentDirectory[i].Name.EndsWith("palete" + nBitsCoresPaleta + "bits.png")))
                             {
                                 allImagesCurrentDirectory.Add(allFilesCurrentDirectory[i]);
                             }
