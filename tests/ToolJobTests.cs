@@ -38,6 +38,11 @@ namespace ImageTools.Tests
             Assert.Equal(0, run.Code);
             var widths = new[] { "image0palete4bits.png", "image1palete4bits.png", "image2palete4bits.png" }.Select(n => Cli.Load(folder, n).Width);
             Assert.Equal(new[] { 8, 12, 20 }, widths.OrderBy(w => w));
+
+            var again = Cli.Run("changePalete", folder, "-all -b4");
+
+            Assert.Equal(0, again.Code);
+            Assert.False(File.Exists(Path.Combine(folder, "image3palete4bits.png")));
         }
     }
 
