@@ -55,7 +55,6 @@ namespace changePalete.main
                 try
                 {
                     FileStream input = new FileStream(fileNameINPUT, FileMode.Open, FileAccess.Read);
-                    FileStream output = new FileStream(fileNameOUTPUT, FileMode.Create, FileAccess.Write);
 
                     Bitmap bitmap = new Bitmap(input);
                     // SetPixel refuses indexed images, so those are converted on a 32 bit copy.
@@ -93,6 +92,9 @@ namespace changePalete.main
                             bitmap.SetPixel(i,j,conversionsColors[bitmap.GetPixel(i, j)]);
                         }
                     }
+                    // The output is created only once the image is converted, so a bad input
+                    // leaves an existing output as it was.
+                    FileStream output = new FileStream(fileNameOUTPUT, FileMode.Create, FileAccess.Write);
                     bitmap.Save(output, ImageFormat.Png);
 
                     input.Close();

@@ -73,10 +73,7 @@ namespace toImageGray.main
                         Environment.Exit(1);
                     }
 
-                    // The output file is created, or truncated, before the input is decoded, so a
-                    // bad input still leaves an empty output file.
                     System.IO.FileStream fsImageINPUT = new System.IO.FileStream(nameINPUTFile, System.IO.FileMode.Open, System.IO.FileAccess.Read);
-                    System.IO.FileStream fsImageOUTPUT = new System.IO.FileStream(nameOUTPUTFile, System.IO.FileMode.Create, System.IO.FileAccess.Write);
 
                     Bitmap bitmap = new Bitmap(fsImageINPUT);
                     // Red wins over green, and green over blue; when no colour flag is set, the
@@ -99,6 +96,9 @@ namespace toImageGray.main
                     }
 
 
+                    // The output file is created, or truncated, only once the image is converted, so
+                    // a bad input leaves an existing output as it was.
+                    System.IO.FileStream fsImageOUTPUT = new System.IO.FileStream(nameOUTPUTFile, System.IO.FileMode.Create, System.IO.FileAccess.Write);
                     // The output is always JPEG-encoded, whatever extension the output name has.
                     bitmap.Save(fsImageOUTPUT, System.Drawing.Imaging.ImageFormat.Jpeg);
 
