@@ -142,9 +142,8 @@ namespace ProjetoFramewrorkCLI.infraestrutura
                         commandNotFound = true;
                     }
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    string message = ex.Message;
                     commandNotFound = false;
                 }
             }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using HandlersCLI = ProjetoFramewrorkCLI.infraestrutura.HandlersCLI;
 using System.IO;
 using System.Globalization;
 
