@@ -225,12 +225,12 @@ namespace toImageGray.main
             // order, whatever the source format was.
             System.Drawing.Imaging.BitmapData bmData = image.LockBits(new Rectangle(0, 0, image.Width, image.Height), System.Drawing.Imaging.ImageLockMode.ReadWrite, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
             IntPtr Scan0 = bmData.Scan0;
-            // Despite its name this holds the whole buffer size: row stride times height; rows of
-            // four-byte pixels need no padding.
-            int stride = Math.Abs(bmData.Stride) * image.Height;
-            byte[] pixels = new byte[stride];
+            // The whole buffer size: row stride times height; rows of four-byte pixels need no
+            // padding.
+            int bytes = Math.Abs(bmData.Stride) * image.Height;
+            byte[] pixels = new byte[bytes];
 
-            Marshal.Copy(Scan0, pixels, 0, stride);
+            Marshal.Copy(Scan0, pixels, 0, bytes);
 
             // Steps one pixel, four bytes, at a time from the start of the buffer.
             for (int i = 0; i < pixels.Length; i += 4)
@@ -239,9 +239,9 @@ namespace toImageGray.main
                 // pixel passes this check.
                 if ((i + 3) < pixels.Length)
                 {
-                    // The int cast keeps the sum from wrapping; for example 200+100+60 = 360, and
-                    // 360/3 = 120.
-                    byte average = (byte)(((int)pixels[i] + pixels[i + 1] + pixels[i + 2]) / 3);
+                    // The byte sum is promoted to int, so it cannot wrap; for example 200+100+60 =
+                    // 360, and 360/3 = 120.
+                    byte average = (byte)((pixels[i] + pixels[i + 1] + pixels[i + 2]) / 3);
 
                     pixels[i] = average;
                     pixels[i + 1] = average;
@@ -251,7 +251,7 @@ namespace toImageGray.main
 
             // Writes the edited buffer back; the changes only reach the bitmap once UnlockBits
             // runs.
-            Marshal.Copy(pixels, 0, Scan0, stride);
+            Marshal.Copy(pixels, 0, Scan0, bytes);
 
             image.UnlockBits(bmData);
         }
@@ -260,10 +260,10 @@ namespace toImageGray.main
         {
             System.Drawing.Imaging.BitmapData bmData = image.LockBits(new Rectangle(0, 0, image.Width, image.Height), System.Drawing.Imaging.ImageLockMode.ReadWrite, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
             IntPtr Scan0 = bmData.Scan0;
-            int stride = Math.Abs(bmData.Stride) * image.Height;
-            byte[] pixels = new byte[stride];
+            int bytes = Math.Abs(bmData.Stride) * image.Height;
+            byte[] pixels = new byte[bytes];
 
-            Marshal.Copy(Scan0, pixels, 0, stride);
+            Marshal.Copy(Scan0, pixels, 0, bytes);
 
             for (int i = 0; i < pixels.Length; i += 4)
             {
@@ -272,13 +272,13 @@ namespace toImageGray.main
                     // In Format32bppArgb memory order is blue, green, red, so this averages blue
                     // and green and keeps red. For example, B=100 and G=60 become 80 each. The
                     // byte sum is promoted to int, so it cannot overflow.
-                    byte tax = (byte)((pixels[i] + pixels[i + 1]) / 2);
-                    pixels[i] = tax;
-                    pixels[i + 1] = tax;
+                    byte average = (byte)((pixels[i] + pixels[i + 1]) / 2);
+                    pixels[i] = average;
+                    pixels[i + 1] = average;
                 }
             }
 
-            Marshal.Copy(pixels, 0, Scan0, stride);
+            Marshal.Copy(pixels, 0, Scan0, bytes);
 
             image.UnlockBits(bmData);
         }
@@ -287,23 +287,23 @@ namespace toImageGray.main
         {
             System.Drawing.Imaging.BitmapData bmData = image.LockBits(new Rectangle(0, 0, image.Width, image.Height), System.Drawing.Imaging.ImageLockMode.ReadWrite, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
             IntPtr Scan0 = bmData.Scan0;
-            int stride = Math.Abs(bmData.Stride) * image.Height;
-            byte[] pixels = new byte[stride];
+            int bytes = Math.Abs(bmData.Stride) * image.Height;
+            byte[] pixels = new byte[bytes];
 
-            Marshal.Copy(Scan0, pixels, 0, stride);
+            Marshal.Copy(Scan0, pixels, 0, bytes);
 
             for (int i = 0; i < pixels.Length; i += 4)
             {
                 if ((i + 3) < pixels.Length)
                 {
                     // Averages blue (i) and red (i+2) and leaves green (i+1) untouched.
-                    byte tax = (byte)((pixels[i] + pixels[i + 2]) / 2);
-                    pixels[i] = tax;
-                    pixels[i + 2] = tax;
+                    byte average = (byte)((pixels[i] + pixels[i + 2]) / 2);
+                    pixels[i] = average;
+                    pixels[i + 2] = average;
                 }
             }
 
-            Marshal.Copy(pixels, 0, Scan0, stride);
+            Marshal.Copy(pixels, 0, Scan0, bytes);
 
             image.UnlockBits(bmData);
         }
@@ -312,23 +312,23 @@ namespace toImageGray.main
         {
             System.Drawing.Imaging.BitmapData bmData = image.LockBits(new Rectangle(0, 0, image.Width, image.Height), System.Drawing.Imaging.ImageLockMode.ReadWrite, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
             IntPtr Scan0 = bmData.Scan0;
-            int stride = Math.Abs(bmData.Stride) * image.Height;
-            byte[] pixels = new byte[stride];
+            int bytes = Math.Abs(bmData.Stride) * image.Height;
+            byte[] pixels = new byte[bytes];
 
-            Marshal.Copy(Scan0, pixels, 0, stride);
+            Marshal.Copy(Scan0, pixels, 0, bytes);
 
             for (int i = 0; i < pixels.Length; i += 4)
             {
                 if ((i + 3) < pixels.Length)
                 {
                     // Averages green (i+1) and red (i+2) and leaves blue (i) untouched.
-                    byte tax = (byte)((pixels[i + 1] + pixels[i + 2]) / 2);
-                    pixels[i + 1] = tax;
-                    pixels[i + 2] = tax;
+                    byte average = (byte)((pixels[i + 1] + pixels[i + 2]) / 2);
+                    pixels[i + 1] = average;
+                    pixels[i + 2] = average;
                 }
             }
 
-            Marshal.Copy(pixels, 0, Scan0, stride);
+            Marshal.Copy(pixels, 0, Scan0, bytes);
 
             image.UnlockBits(bmData);
         }
