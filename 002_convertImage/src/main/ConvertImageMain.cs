@@ -102,10 +102,10 @@ namespace convertImage.main
                 // so the output may even replace the input file.
                 FileStream file2 = new FileStream(imageIN, FileMode.Open, FileAccess.Read);
                 System.Drawing.Bitmap newImage = new Bitmap(file2);
-                Bitmap x = new Bitmap(newImage);
+                Bitmap copy = new Bitmap(newImage);
                 file2.Close();
                 file2 = new FileStream(imageOut, FileMode.Create, FileAccess.Write);
-                SaveImage(x, file2);
+                SaveImage(copy, file2);
                 file2.Close();
                 Console.WriteLine(@"image: {0} convert to: {1}", imageIN, imageOut);
                 Environment.Exit(0);
@@ -142,17 +142,17 @@ namespace convertImage.main
                             Bitmap bitmap = new Bitmap(file2);
                             // The decoded bitmap is copied, so the input stream can be closed
                             // before saving.
-                            Bitmap x = new Bitmap(bitmap);
+                            Bitmap copy = new Bitmap(bitmap);
                             file2.Close();
                             // Outputs are written to the current folder and numbered from the
                             // shared counter, for example imageConverted0.gif,
                             // imageConverted1.gif.
                             string imageOut1 = GetNameFileAnonimous();
                             file2 = new FileStream(imageOut1, FileMode.Create, FileAccess.Write);
-                            SaveImage(x, file2);
+                            SaveImage(copy, file2);
                             file2.Close();
                             bitmap.Dispose();
-                            x.Dispose();
+                            copy.Dispose();
                             Console.WriteLine(@"image: {0} converted to: {1}",fileInfo.Name, imageOut1);
                         }
                         Console.WriteLine("all images processed");
