@@ -282,8 +282,8 @@ namespace rotateImage
 
   private bool commandGetImageIN(string command)
   {
-    string files = Directory.GetCurrentDirectory();
-    if(Utils.VerifyIfExistsFile(files, ref command))
+    string currentDirectory = Directory.GetCurrentDirectory();
+    if(Utils.VerifyIfExistsFile(currentDirectory, ref command))
     {
       this.imageIn = command;
       return true;
@@ -305,15 +305,15 @@ namespace rotateImage
       return true;
     }
 
-    string files = Directory.GetCurrentDirectory();
-    if(Utils.VerifyIfExistsFile(files, ref command))
+    string currentDirectory = Directory.GetCurrentDirectory();
+    if(Utils.VerifyIfExistsFile(currentDirectory, ref command))
     {
       // Asks for confirmation before the existing file is truncated to zero bytes by the Create
       // below.
       Utils.Procced("y", "n");
 
       // Path is built from the current folder, using the name as adjusted by VerifyIfExistsFile.
-      FileStream fDelete = new FileStream($"{files}\\{command}", FileMode.Create, FileAccess.Write);
+      FileStream fDelete = new FileStream($"{currentDirectory}\\{command}", FileMode.Create, FileAccess.Write);
       fDelete.Close();
       this.imageOut = command;
       return true;
