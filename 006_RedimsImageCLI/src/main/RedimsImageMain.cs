@@ -275,7 +275,7 @@ namespace RedimsImageCLI.main
         {
             List<string> formatsImages = new List<string> { "PNG", "JPEG", "BMP" };
             //■■■■■ verifying if format of image is okay ■■■■■
-            if (formatsImages.FindIndex(k => k.Equals(command.ToString().ToUpper())) == -1)
+            if (formatsImages.FindIndex(k => k.Equals(command.ToUpper())) == -1)
             {
                 Console.WriteLine("format invalid to image, must be: png, jpeg, bmp");
                 Environment.Exit(1);
