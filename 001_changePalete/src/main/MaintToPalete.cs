@@ -255,8 +255,6 @@ namespace changePalete.main
             
             List<Color> paletasInUse = new List<Color>();
 
-            double distMax = Math.Pow(2, nBitsCoresPaleta) - 1;
-
             for (int i = 0; i < colorsPaletaOriginal.Count; i++)
             {
                 // The largest possible RGB distance is sqrt(3 * 255 * 255), about 441.7, so the
@@ -282,8 +280,6 @@ namespace changePalete.main
                         indexMinDistance = j;
                     }
                 }
-
-                Color min = Color.FromArgb(0, 0, 0, 0);
 
                 // The source colours are distinct, so Add never meets a duplicate key.
                 conversions.Add(colorsPaletaOriginal[i], paleta[indexMinDistance]);
@@ -347,7 +343,6 @@ namespace changePalete.main
         /// </summary>
         static void GetMasksBitsRGBformatImageFile(int bitsPalheta, ref int maskRed, ref int maskGreen, ref int maskBlue)
         {
-            int colapseDivisorOfBits = bitsPalheta / 3;
             int countBitsPaletaInUse = bitsPalheta;
             int divisorPalhetaForBitRed = bitsPalheta / 3;
             int divisorPalhetaForBitGreen = bitsPalheta / 3;
